@@ -185,55 +185,55 @@ namespace GalriTec.Velvalin.UnitMaster
                                 {
                                     case "G":
                                         {
-                                            sTemplate += " - Green Material\"}";
+                                            sTemplate += " - Green Material\"}}";
                                             break;
                                         }
 
                                     case "DRY":
                                         {
-                                            sTemplate += " - Dry Material\"}";
+                                            sTemplate += " - Dry Material\"}}";
                                             break;
                                         }
 
                                     case "FG":
                                         {
-                                            sTemplate += " - Fin. Good\"}";
+                                            sTemplate += " - Fin. Good\"}}";
                                             break;
                                         }
 
                                     case "GGL":
                                         {
-                                            sTemplate += " - Grade G Lumber\"}";
+                                            sTemplate += " - Grade G Lumber\"}}";
                                             break;
                                         }
 
                                     case "GLGB":
                                         {
-                                            sTemplate += " - Grade Loose Gas Bottoms\"}";
+                                            sTemplate += " - Grade Loose Gas Bottoms\"}}";
                                             break;
                                         }
 
                                     case "Pulpchips":
                                         {
-                                            sTemplate += " - Pulpchips\"}";
+                                            sTemplate += " - Pulpchips\"}}";
                                             break;
                                         }
 
                                     case "Shavings":
                                         {
-                                            sTemplate += " - Shavings\"}";
+                                            sTemplate += " - Shavings\"}}";
                                             break;
                                         }
 
                                     case "W":
                                         {
-                                            sTemplate += " - Waste\"}";
+                                            sTemplate += " - Waste\"}}";
                                             break;
                                         }
 
                                     default:
                                         {
-                                            sTemplate += " \"}";
+                                            sTemplate += " \"}}";
                                             break;
                                         }
                                 }

@@ -1,7 +1,7 @@
 using DevExpress.XtraEditors;
 using Microsoft.VisualBasic.CompilerServices;
-using NorthernApex.Evermark.Core;
-using NorthernApex.Logger;
+using RenleTro.Velvalin.Core;
+using RenleTro.Logger;
 using NorthernApex.Windows.Forms;
 using System;
 using System.Collections.Generic;
@@ -20,8 +20,8 @@ namespace GalriTec.Velvalin.UnitMaster
                 TileItem tile = e.Item;
                 string labelText = tile.Elements[0].Text;
                 string quantityText = tile.Elements[1].Text;
-                Dictionary<EvermarkLabel, EvermarkLabel> editedLabels = new Dictionary<EvermarkLabel, EvermarkLabel>();
-                foreach (EvermarkLabel label in this.PrintQueue)
+                Dictionary<VelvalinLabel, VelvalinLabel> editedLabels = new Dictionary<VelvalinLabel, VelvalinLabel>();
+                foreach (VelvalinLabel label in this.PrintQueue)
                 {
                     if (label == tile.Tag)
                     {
@@ -168,7 +168,7 @@ namespace GalriTec.Velvalin.UnitMaster
                                     vendor = this.unitMasters[0].Vendor;
                                     poNumber = this.unitMasters[0].PO_Nbr;
                                 }
-                                var unitMaster = new NorthernApex.Evermark.Core.UnitMaster(this.productionRun.ProdRun, Conversions.ToLong(label.LabelNum), Conversions.ToLong(label.LabelNum), unitCost, materialCost, "", outputQty, this.mMachineCenter.InputQuantityUnit, itemCode, 0, this.mMachineCenter.MachineCenter, vendor, poNumber);
+                                var unitMaster = new RenleTro.Velvalin.Core.UnitMaster(this.productionRun.ProdRun, Conversions.ToLong(label.LabelNum), Conversions.ToLong(label.LabelNum), unitCost, materialCost, "", outputQty, this.mMachineCenter.InputQuantityUnit, itemCode, 0, this.mMachineCenter.MachineCenter, vendor, poNumber);
                                 CoreResponse insertResponse = null;
                                 if (!this.coreClient.UnitMaster_Insert(unitMaster, ref insertResponse))
                                 {
@@ -177,11 +177,11 @@ namespace GalriTec.Velvalin.UnitMaster
                                     return;
                                 }
                                 var remainingQty = ExtractNumber(quantityText);
-                                foreach (NorthernApex.Evermark.Core.UnitMaster sourceUnit in this.unitMasters)
+                                foreach (RenleTro.Velvalin.Core.UnitMaster sourceUnit in this.unitMasters)
                                 {
                                     if (sourceUnit.UnusedMaterialAmt > 0)
                                     {
-                                        NorthernApex.Evermark.Core.UnitMaster linkUnit = new NorthernApex.Evermark.Core.UnitMaster(this.productionRun.ProdRun, Conversions.ToLong(sourceUnit.InboundUnit), Conversions.ToLong(label.LabelNum), decimal.Zero, decimal.Zero, "", 0, this.mMachineCenter.InputQuantityUnit, "", 0, this.mMachineCenter.MachineCenter, "", "");
+                                        RenleTro.Velvalin.Core.UnitMaster linkUnit = new RenleTro.Velvalin.Core.UnitMaster(this.productionRun.ProdRun, Conversions.ToLong(sourceUnit.InboundUnit), Conversions.ToLong(label.LabelNum), decimal.Zero, decimal.Zero, "", 0, this.mMachineCenter.InputQuantityUnit, "", 0, this.mMachineCenter.MachineCenter, "", "");
                                         if (!this.coreClient.UnitMaster_Insert(linkUnit, ref insertResponse))
                                         {
                                             BigMessageBox.Show(AppResources.ResourceLookup.GetString(22426) + insertResponse.ErrMsg, AppResources.ResourceLookup.GetString(6308), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
@@ -211,7 +211,7 @@ namespace GalriTec.Velvalin.UnitMaster
                                 }
                                 if (!logInsertResponse.IsError)
                                 {
-                                    string labelFormat = BuildEvermarkLabel(ticketForm.mEvermarkLabel);
+                                    string labelFormat = BuildVelvalinLabel(ticketForm.mEvermarkLabel);
                                     this.labelPrinter.SendLabelFormat(labelFormat);
                                     this.deductedMaterialCost = default(decimal);
                                     var excludedFromInbound = false;
@@ -231,7 +231,7 @@ namespace GalriTec.Velvalin.UnitMaster
                                         this.PlyLFValue = (checked((int)(Math.Round(Conversions.ToDouble(label.Ply.Substring(0, label.Ply.IndexOf(AppResources.ResourceLookup.GetString(6244)))) * Conversions.ToDouble(label.LF)))));
                                     }
                                     this.MultipleInboundMatPull = new Dictionary<string, string>();
-                                    foreach (NorthernApex.Evermark.Core.UnitMaster unit in this.unitMasters)
+                                    foreach (RenleTro.Velvalin.Core.UnitMaster unit in this.unitMasters)
                                     {
                                         this.MultipleInboundMatPull.Add(unit.InboundUnit, unit.TotalMaterialCost.ToString());
                                     }
@@ -302,7 +302,7 @@ namespace GalriTec.Velvalin.UnitMaster
                             }
                             else
                             {
-                                foreach (KeyValuePair<EvermarkLabel, EvermarkLabel> pair in editedLabels)
+                                foreach (KeyValuePair<VelvalinLabel, VelvalinLabel> pair in editedLabels)
                                 {
                                     this.PrintQueue.Remove(pair.Key);
                                     this.PrintQueue.Add(pair.Value);
@@ -349,7 +349,7 @@ namespace GalriTec.Velvalin.UnitMaster
                         {
                             if (ticketForm.ShowDialog() == DialogResult.OK)
                             {
-                                string labelFormat = BuildEvermarkLabel(lookupResponse.TicketResponse);
+                                string labelFormat = BuildVelvalinLabel(lookupResponse.TicketResponse);
                                 this.labelPrinter.SendLabelFormat(labelFormat);
                             }
                         }
@@ -363,7 +363,7 @@ namespace GalriTec.Velvalin.UnitMaster
                             {
                                 if (ticketForm.ShowDialog() == DialogResult.OK)
                                 {
-                                    string labelFormat = BuildEvermarkLabel(lookupResponse.TicketResponse);
+                                    string labelFormat = BuildVelvalinLabel(lookupResponse.TicketResponse);
                                     this.labelPrinter.SendLabelFormat(labelFormat);
                                 }
                             }
