@@ -27,7 +27,7 @@ namespace GalriTec.Velvalin.UnitMaster
             this.reprint = reprint;
             Text = reprint ? "Reprint " + label.LabelNum : "Ticket";
             Font = new Font(FontFamily.GenericSansSerif, 14f);
-            ClientSize = new Size(900, 720);
+            ClientSize = new Size(900, 600);
             StartPosition = FormStartPosition.CenterParent;
             var fields = new TableLayoutPanel { Dock = DockStyle.Left, Width = 480, ColumnCount = 2, AutoScroll = true };
             foreach (var field in Fields)
