@@ -96,17 +96,16 @@ namespace GalriTec.Velvalin.UnitMaster
 
         /// <summary>
         /// Takes the material a printed unit used (PlyLFValue where set, else its quantity) off the material left, and sets
-        /// deductedMaterialCost to that material's cost from the inbound unit masters (or the one given). The caller settles
-        /// that cost on a unit excluded from the cost split.
+        /// deductedMaterialCost to that material's cost from the inbound unit masters. The caller settles that cost on a
+        /// unit excluded from the cost split; the caller passes no inbound unit, and none is used here.
         /// </summary>
         internal void UpdateMaterialUsage(bool deduct, int quantity, RenleTro.Velvalin.Core.UnitMaster inboundUnit, bool excluded)
         {
             var used = PlyLFValue > 0 ? PlyLFValue : quantity;
             MaterialAmtLeft += deduct ? -used : used;
             ShowMaterialLeft();
-            var sources = inboundUnit != null ? new List<RenleTro.Velvalin.Core.UnitMaster> { inboundUnit } : unitMasters;
-            var amount = sources.Sum(unit => unit.UnusedMaterialAmt);
-            deductedMaterialCost = amount > 0 ? Math.Round(sources.Sum(unit => unit.TotalMaterialCost) * used / amount, 2) : decimal.Zero;
+            var amount = unitMasters.Sum(unit => unit.UnusedMaterialAmt);
+            deductedMaterialCost = amount > 0 ? Math.Round(unitMasters.Sum(unit => unit.TotalMaterialCost) * used / amount, 2) : decimal.Zero;
         }
 
         /// <summary>An inbound unit of the run: its own unit master row joins unitMasters, its unused material the material left.</summary>
