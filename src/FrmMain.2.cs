@@ -54,7 +54,7 @@ namespace GalriTec.Velvalin.UnitMaster
                         // compute the what percentage every unit uses 
                         foreach (var NewMaster in NewUnitMasters)
                         {
-                            InBoundPercentageDict.Add(NewMaster.OutboundUnit, new decimal(Conversions.ToDouble(NewMaster.UnusedMaterialAmt) / TotalMaterialUsedInline));
+                            InBoundPercentageDict.Add(NewMaster.OutboundUnit, TotalMaterialUsedInline == 0 ? decimal.Zero : new decimal(Conversions.ToDouble(NewMaster.UnusedMaterialAmt) / TotalMaterialUsedInline));
                         }
 
                         // assign the costs
@@ -63,7 +63,7 @@ namespace GalriTec.Velvalin.UnitMaster
                             {
                                 var withBlock1 = NewMaster;
                                 withBlock1.TotalMaterialCost = Math.Round(decimal.Multiply(TotalInboundMatPulled, InBoundPercentageDict[withBlock1.OutboundUnit]), 2);
-                                withBlock1.UMCost = Math.Round(decimal.Divide(withBlock1.TotalMaterialCost, withBlock1.UnusedMaterialAmt), 2);
+                                withBlock1.UMCost = withBlock1.UnusedMaterialAmt == 0 ? decimal.Zero : Math.Round(decimal.Divide(withBlock1.TotalMaterialCost, withBlock1.UnusedMaterialAmt), 2);
                             }
 
                             CoreResponse VResponse = null;

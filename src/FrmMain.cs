@@ -40,7 +40,7 @@ namespace GalriTec.Velvalin.UnitMaster
                                     // If error - exit.
                                     if (logResponse == null || (logResponse.LabelNum == null && logResponse.ErrCode != ErrorCode.NoTickets) || (logResponse.IsError && logResponse.ErrCode != ErrorCode.NoTickets))
                                     {
-                                        AppLogger.LogMsg(LogLevel.FATAL, AppResources.ResourceLookup.GetString(22148), logResponse.ErrMsg);
+                                        AppLogger.LogMsg(LogLevel.FATAL, AppResources.ResourceLookup.GetString(22148), logResponse?.ErrMsg);
                                         BigMessageBox.Show(AppResources.ResourceLookup.GetString(22212), AppResources.ResourceLookup.GetString(6308), MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                                         return;
                                     }
@@ -60,7 +60,7 @@ namespace GalriTec.Velvalin.UnitMaster
                                     // If error - exit.
                                     if (logResponse == null || (logResponse.LabelNum == null && logResponse.ErrCode != ErrorCode.NoTickets) || (logResponse.IsError && logResponse.ErrCode != ErrorCode.NoTickets))
                                     {
-                                        AppLogger.LogMsg(LogLevel.FATAL, AppResources.ResourceLookup.GetString(22148), logResponse.ErrMsg);
+                                        AppLogger.LogMsg(LogLevel.FATAL, AppResources.ResourceLookup.GetString(22148), logResponse?.ErrMsg);
                                         BigMessageBox.Show(AppResources.ResourceLookup.GetString(22212), AppResources.ResourceLookup.GetString(6308), MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                                         return;
                                     }
@@ -95,7 +95,7 @@ namespace GalriTec.Velvalin.UnitMaster
                                     // If error - exit.
                                     if (logResponse == null || (logResponse.LabelNum == null && logResponse.ErrCode != ErrorCode.NoTickets) || (logResponse.IsError && logResponse.ErrCode != ErrorCode.NoTickets))
                                     {
-                                        AppLogger.LogMsg(LogLevel.FATAL, AppResources.ResourceLookup.GetString(22148), logResponse.ErrMsg);
+                                        AppLogger.LogMsg(LogLevel.FATAL, AppResources.ResourceLookup.GetString(22148), logResponse?.ErrMsg);
                                         BigMessageBox.Show(AppResources.ResourceLookup.GetString(22212), AppResources.ResourceLookup.GetString(6308), MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                                         return;
                                     }
@@ -115,7 +115,7 @@ namespace GalriTec.Velvalin.UnitMaster
                                     // If error - exit.
                                     if (logResponse == null || (logResponse.LabelNum == null && logResponse.ErrCode != ErrorCode.NoTickets) || (logResponse.IsError && logResponse.ErrCode != ErrorCode.NoTickets))
                                     {
-                                        AppLogger.LogMsg(LogLevel.FATAL, AppResources.ResourceLookup.GetString(22148), logResponse.ErrMsg);
+                                        AppLogger.LogMsg(LogLevel.FATAL, AppResources.ResourceLookup.GetString(22148), logResponse?.ErrMsg);
                                         BigMessageBox.Show(AppResources.ResourceLookup.GetString(22212), AppResources.ResourceLookup.GetString(6308), MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                                         return;
                                     }
@@ -163,7 +163,7 @@ namespace GalriTec.Velvalin.UnitMaster
                                 if (this.unitMasters != null && this.unitMasters.Count > 0)
                                 {
                                     materialCost = this.unitMasters[0].TotalMaterialCost;
-                                    unitCost = Math.Round(decimal.Divide(materialCost, new decimal(outputQty)), 2);
+                                    unitCost = outputQty == 0 ? decimal.Zero : Math.Round(decimal.Divide(materialCost, new decimal(outputQty)), 2);
                                     itemCode = this.unitMasters[0].ItemCode;
                                     vendor = this.unitMasters[0].Vendor;
                                     poNumber = this.unitMasters[0].PO_Nbr;
@@ -250,7 +250,7 @@ namespace GalriTec.Velvalin.UnitMaster
                                     if (excludedFromInbound)
                                     {
                                         unitMaster.TotalMaterialCost = decimal.Subtract(unitMaster.TotalMaterialCost, this.deductedMaterialCost);
-                                        unitMaster.UMCost = decimal.Divide(unitMaster.TotalMaterialCost, new decimal(unitMaster.UnusedMaterialAmt));
+                                        unitMaster.UMCost = unitMaster.UnusedMaterialAmt == 0 ? decimal.Zero : decimal.Divide(unitMaster.TotalMaterialCost, new decimal(unitMaster.UnusedMaterialAmt));
                                         CoreResponse updateResponse = null;
                                         if (!this.coreClient.UnitMaster_Update(unitMaster, ref updateResponse))
                                         {
@@ -370,7 +370,7 @@ namespace GalriTec.Velvalin.UnitMaster
                         }
                         else
                         {
-                            BigMessageBox.Show(AppResources.ResourceLookup.GetString(22906) + this.CurrentLabelNum.ToString() + AppResources.ResourceLookup.GetString(14676) + lookupResponse.ErrMsg, AppResources.ResourceLookup.GetString(6308), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
+                            BigMessageBox.Show(AppResources.ResourceLookup.GetString(22906) + labelNum + AppResources.ResourceLookup.GetString(14676) + lookupResponse.ErrMsg, AppResources.ResourceLookup.GetString(6308), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
                         }
                     }
                 }

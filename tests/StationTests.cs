@@ -43,6 +43,9 @@ namespace UnitMaster.Tests
                 Assert.StartsWith("^XA", printed);
                 Assert.EndsWith("^XZ", printed);
                 Assert.Contains("^FD000042^FS", printed);
+                form.btnQueueLabel.PerformClick();
+                form.PrintQueue.Single().LF = "0";
+                Station.Tap(form, form.tgOutbound.Items.Last(), DialogResult.OK);
                 form.Close();
             }
 
@@ -54,7 +57,7 @@ namespace UnitMaster.Tests
             {
                 Assert.True(client.UnitMaster_GetByInboundAndOutboundUnit(inbound, 42, ref units) && units.UnitMasterList.Count == 1, "unit master " + inbound);
             }
-            Assert.Equal("000042", client.ProductionRun_Get("R1", ref response).OutboundUnits);
+            Assert.Equal("000042,000043", client.ProductionRun_Get("R1", ref response).OutboundUnits);
         }
 
         [Fact]
