@@ -11,7 +11,7 @@ namespace RenleTro.Logger
     {
         private static readonly object Sync = new object();
 
-        public static string LogFile { get; set; } = ConfigurationManager.AppSettings["LogFile"] ?? "UnitMaster.log";
+        public static string LogFile { get; } = ConfigurationManager.AppSettings["LogFile"] ?? "UnitMaster.log";
 
         public static void LogMsg(LogLevel level, string format, params object[] args)
         {

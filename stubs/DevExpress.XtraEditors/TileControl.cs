@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace DevExpress.XtraEditors
 {
-    public enum TileItemContentAlignment { TopLeft, MiddleCenter, BottomRight }
+    public enum TileItemContentAlignment { TopLeft, MiddleCenter }
 
     public class TileItemElement
     {
@@ -84,7 +84,7 @@ namespace DevExpress.XtraEditors
                 {
                     var element = item.Elements[i];
                     var line = new Rectangle(bounds.X + 6, bounds.Y + 6 + i * (bounds.Height - 12) / item.Elements.Count, bounds.Width - 12, (bounds.Height - 12) / item.Elements.Count);
-                    var align = element.TextAlignment == TileItemContentAlignment.MiddleCenter ? TextFormatFlags.HorizontalCenter : element.TextAlignment == TileItemContentAlignment.BottomRight ? TextFormatFlags.Right : TextFormatFlags.Left;
+                    var align = element.TextAlignment == TileItemContentAlignment.MiddleCenter ? TextFormatFlags.HorizontalCenter : TextFormatFlags.Left;
                     TextRenderer.DrawText(e.Graphics, element.Text, item.AppearanceItem.Normal.Font, line, Color.White, align | TextFormatFlags.VerticalCenter);
                 }
             }
