@@ -12,7 +12,7 @@ namespace GalriTec.Velvalin.UnitMaster
 {
     public partial class FrmMain : Form
     {
-        private void OnLabelTileClick(object sender, DevExpress.XtraEditors.TileItemEventArgs e)
+        private void OnLabelTileClick(object sender, TileItemEventArgs e)
         {
             try
             {
@@ -198,7 +198,7 @@ namespace GalriTec.Velvalin.UnitMaster
                                 }
                                 if (ticketForm.mEvermarkLabel.FGDetails != null)
                                 {
-                                    for (int lastIndex = ticketForm.mEvermarkLabel.FGDetails.Count - 1, i = 0; i <= lastIndex; i++)
+                                    for (int i = 0; i < ticketForm.mEvermarkLabel.FGDetails.Count; i++)
                                     {
                                         ticketForm.mEvermarkLabel.FGDetails[i].LabelNum = ticketForm.mEvermarkLabel.LabelNum;
                                     }
@@ -289,7 +289,7 @@ namespace GalriTec.Velvalin.UnitMaster
                                         element.TextAlignment = TileItemContentAlignment.MiddleCenter;
                                         tile.Elements.Add(element);
                                     }
-                                    tile.AppearanceItem.Normal.Font = new Font(AppResources.ResourceLookup.GetString(15092), 11f, System.Drawing.FontStyle.Regular);
+                                    tile.AppearanceItem.Normal.Font = new Font(AppResources.ResourceLookup.GetString(15092), 11f, FontStyle.Regular);
                                     tile.Tag = label;
                                     this.PrintQueue.Remove(label);
                                     this.UpdateOutboundCost();
@@ -342,7 +342,7 @@ namespace GalriTec.Velvalin.UnitMaster
                         labelNum = Conversions.ToString(this.CurrentLabelNum);
                     }
                     CoreTicketLogResponse lookupResponse = null;
-                    this.coreClient.TicketLog_GetByLabelNum(labelNum.ToString().PadLeft(6, '0'), ref lookupResponse);
+                    this.coreClient.TicketLog_GetByLabelNum(labelNum.PadLeft(6, '0'), ref lookupResponse);
                     if (!lookupResponse.IsError && lookupResponse.TicketResponse != null)
                     {
                         using (FrmTicket ticketForm = new FrmTicket(this, lookupResponse.TicketResponse, true, false, false, tile, false))
@@ -356,7 +356,7 @@ namespace GalriTec.Velvalin.UnitMaster
                     }
                     else
                     {
-                        this.coreClient.TicketLog_GetByLabelNum(labelNum.ToString().PadLeft(5, '0'), ref lookupResponse);
+                        this.coreClient.TicketLog_GetByLabelNum(labelNum.PadLeft(5, '0'), ref lookupResponse);
                         if (!lookupResponse.IsError && lookupResponse.TicketResponse != null)
                         {
                             using (FrmTicket ticketForm = new FrmTicket(this, lookupResponse.TicketResponse, true, false, false, tile, false))
@@ -375,15 +375,13 @@ namespace GalriTec.Velvalin.UnitMaster
                     }
                 }
             }
-            catch (global::System.Exception ex)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex);
                 if (!ex.Message.Contains(AppResources.ResourceLookup.GetString(22974)))
                 {
                     BigMessageBox.Show(AppResources.ResourceLookup.GetString(21498) + ex.Message, AppResources.ResourceLookup.GetString(6308), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     AppLogger.LogMsg(LogLevel.ERROR, AppResources.ResourceLookup.GetString(23000), ex.Message);
                 }
-                ProjectData.ClearProjectError();
             }
         }
     }
