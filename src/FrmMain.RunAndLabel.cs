@@ -81,8 +81,8 @@ namespace GalriTec.Velvalin.UnitMaster
             {
                 if (!string.IsNullOrWhiteSpace(productionRun.InboundUnits)) // add inbound unit materials
                 {
-                    var LIBUnits = productionRun.InboundUnits.Split(',').ToList(); // get each inbodu unit here
-                    foreach (var unit in LIBUnits)
+                    var UnitNumbers = productionRun.InboundUnits.Split(',').ToList(); // get each inbound unit here
+                    foreach (var unit in UnitNumbers)
                     {
                         if (!string.IsNullOrWhiteSpace(unit))
                         {
@@ -95,8 +95,8 @@ namespace GalriTec.Velvalin.UnitMaster
 
                 if (!string.IsNullOrWhiteSpace(productionRun.OutboundUnits)) // remove outbound units materials
                 {
-                    var LIBUnits = productionRun.OutboundUnits.Split(',').ToList(); // get each outbound unit here
-                    foreach (var unit in LIBUnits)
+                    var UnitNumbers = productionRun.OutboundUnits.Split(',').ToList(); // get each outbound unit here
+                    foreach (var unit in UnitNumbers)
                     {
                         if (!string.IsNullOrWhiteSpace(unit))
                         {
@@ -105,7 +105,7 @@ namespace GalriTec.Velvalin.UnitMaster
                     }
                 }
 
-                if (mMachineCenter.MachineCenter == "00-000/0000-00-STTIM1" | mMachineCenter.MachineCenter == "00-000/0000-00-SEVIM1") // only calculate for sawtimmer and scanner
+                if (mMachineCenter.MachineCenter == "00-000/0000-00-STTIM1" | mMachineCenter.MachineCenter == "00-000/0000-00-SEVIM1") // only calculate for sawtrimmer and scanner
                 {
                     MaterialAmtLeft = 0;
                     var TotalQty = 0;
@@ -250,16 +250,16 @@ namespace GalriTec.Velvalin.UnitMaster
                             if (VelvalinLabel.FGDetails is not null && VelvalinLabel.FGDetails.Count > 0)
                             {
                                 sTemplate += "^FO190,210^AE,28^FDFin. Good lengths^FS";
-                                int iL = 0;
+                                int rowCount = 0;
                                 foreach (var detail in VelvalinLabel.FGDetails)
                                 {
                                     string lengthDetail = string.Format(@"^FO10,{0}^AE,22^FD{1}^FS " + @"^FO200,{0}^AE,22^FD{4}^FS" + @"^FO385,{2}^AE,22^FD{3}^FS", SafeReplace(Conversions.ToString(barcode1)), SafeReplace(detail.Length), SafeReplace(Conversions.ToString(barcode2)), SafeReplace(detail.Pieces), SafeReplace(detail.LF));
                                     sTemplate += "," + lengthDetail;
-                                    iL += 1;
+                                    rowCount += 1;
                                     // move to the next row; shift the footer down once more than four rows are listed
                                     barcode1 += 45;
                                     barcode2 += 45;
-                                    if (iL > 4)
+                                    if (rowCount > 4)
                                     {
                                         ticketLength1 += 45;
                                         ticketLength2 += 45;
