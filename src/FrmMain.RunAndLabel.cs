@@ -137,7 +137,7 @@ namespace GalriTec.Velvalin.UnitMaster
                         MaterialAmtLeft = 0;
                     }
 
-                    lblUMAvailable.Text = $@"Material: {MaterialAmtLeft}L{mMachineCenter.InputQuantityUnit}";
+                    ShowMaterialLeft();
                 }
             }
             catch (Exception ex)
